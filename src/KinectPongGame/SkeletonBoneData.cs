@@ -60,8 +60,8 @@ namespace KinectPongGame {
         public void SetPos(int j, Vector3 pos) {
             jointArray[j].oldJointPos = jointArray[j].jointPos;
             jointArray[j].jointPos = pos;
-            //calculating velocity vector
-            jointArray[j].jointVelocity = Vector3.Multiply(Vector3.Subtract(jointArray[j].jointPos, jointArray[j].oldJointPos), Vector3.Subtract(jointArray[j].jointPos, jointArray[j].oldJointPos));
+            //calculating velocity vector: the change of position
+            jointArray[j].jointVelocity = Vector3.Subtract(jointArray[j].jointPos, jointArray[j].oldJointPos);
         }
 
         public void SetID(int j, JointID id) {
@@ -294,8 +294,10 @@ namespace KinectPongGame {
             //dot product of bone v and up vector vUp (each unit length)
             float d = Vector3.Dot(v, vUp);
 
-            //cross product of bone v and up vector vUp
-            Vector3 axis = Vector3.Cross(v, vUp);
+            //cross product of up vector vUp and bone v: the axis that turns vUp onto v, unit length unless the bone is vertical
+            Vector3 axis = Vector3.Cross(vUp, v);
+            if (axis != Vector3.Zero)
+                axis.Normalize();
             //matrix that represents the axis of rotation and the angle that we need to rotate it through
             Matrix matRot = Matrix.CreateFromAxisAngle(axis, (float)Math.Acos(d));
 
@@ -306,9 +308,13 @@ namespace KinectPongGame {
             //z out and z in
             Vector3 T3 = new Vector3(0f, 0f, 1f);
             // The four offsets are unit length and aligned to the x and z axes. Each end of the
-            // bone gets four corners 1 unit from the joint, and they are not turned to follow the
+            // bone gets four corners 1 unit from the joint, and matRot turns them to follow the
             // bone's direction.
             Vector3 T4 = new Vector3(0f, 0f, -1f);
+            T1 = Vector3.Transform(T1, matRot);
+            T2 = Vector3.Transform(T2, matRot);
+            T3 = Vector3.Transform(T3, matRot);
+            T4 = Vector3.Transform(T4, matRot);
 
             //vertex array for the bone
             boneArray[boneID].vertexList = new VertexPositionColor[8]; // 8 vertices for each bone
