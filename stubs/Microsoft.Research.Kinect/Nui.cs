@@ -18,7 +18,7 @@ namespace Microsoft.Research.Kinect.Nui {
 
     [Flags]
     public enum RuntimeOptions {
-        UseSkeletalTracking = 8
+        UseSkeletalTracking = 1
     }
 
     public enum SkeletonTrackingState {

@@ -44,8 +44,11 @@ namespace KinectPongGame.Tests {
                     Stopwatch clock = Stopwatch.StartNew();
                     while (!(seen[0] && seen[1]) && clock.Elapsed.TotalSeconds < 10) {
                         game.RunOneFrame();
-                        if (game.skeletonBoneData.combinedVertexList != null)
-                            seen[FrameHeld(game.skeletonBoneData)] = true;
+                        if (game.skeletonBoneData.combinedVertexList != null) {
+                            int held = FrameHeld(game.skeletonBoneData);
+                            Assert.NotEqual(-1, held);
+                            seen[held] = true;
+                        }
                     }
                     Assert.True(seen[0] && seen[1]);
 
