@@ -263,14 +263,14 @@ namespace KinectPongGame {
                 // i*36+35. Each local index is shifted by i*8, so local 2 of bone 3 becomes 26.
                 // The largest index, 19*8+7 = 159, fits in a short. Every bone must already hold
                 // an 8-entry vertexList and a 36-entry index list at this point.
-                for (int j = 0; j < (8); j++) {
+                for (int j = 0; j < 8; j++) {
                     combinedVertexList[i * 8 + j] = boneArray[i].vertexList[j];
                 }
 
                 //36 indices per bone
-                for (int j = 0; j < (36); j++) {
+                for (int j = 0; j < 36; j++) {
                     //offset each index by the bone's first vertex in the combined list
-                    combinedTriangleListIndices[i * 36 + j] = (short)(boneArray[i].triangleListIndices[j] + (short)(i*8));
+                    combinedTriangleListIndices[i * 36 + j] = (short)(boneArray[i].triangleListIndices[j] + i * 8);
                 }
             }
 
